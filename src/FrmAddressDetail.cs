@@ -407,7 +407,7 @@ namespace PELDEBEX.Client.Map.Main
 		{
 			get
 			{
-                // A new Location is built on each read. Country and Region come from the combo
+                // A new Location is built on each read. Country and Province come from the combo
                 // text, so values typed outside the lists pass through unchanged.
                 return new Location(new PostAddress()
                     {
@@ -417,8 +417,8 @@ namespace PELDEBEX.Client.Map.Main
                         Street4 = txtStreet4.Text,
                         City = txtCity.Text,
                         Country = cboCountry.Text,
-                        Zip = txtZip.Text,
-                        Region = cboProvince.Text,
+                        PostalCode = txtZip.Text,
+                        Province = cboProvince.Text,
                         Label = txtLocationLabel.Text,
                     });
 			}

@@ -180,7 +180,7 @@ namespace PELDEBEX.Client.Map.Main
 			// leaves the list empty instead of showing the previous entity.
 			m_ctrlLocationList.Clear();
 			var ea = (MultiEntityArgs)e;
-			if(ea.Entities.Length != 1)
+			if(ea.Entities.Count != 1)
 				return null;
 
             System.Collections.Generic.IList<PostAddress> addressList;
