@@ -104,7 +104,7 @@ namespace PELDEBEX.Client.Map.Main
                 progress.Step(LanguageService.GetString("PlugIns"));
                 // The same provider instance is handed to both the location list and the map
                 // panel, so markers added by the list appear on the map shown here.
-                _mapProvider = ProviderFactory.SelectedProvider;
+                _mapProvider = IProvider.ProviderFactory.SelectedProvider;
 
                 // Create and initialize CtrlLocationList 
                 //   and add it to LocationPanel

@@ -112,7 +112,7 @@ namespace PELDEBEX.Client.Map.Main
 				frm.step(LanguageService.GetString("Progress.Map.2"));
 				// The same provider instance goes to both the location list and the map panel, so
 				// both work against one map.
-				m_mapProvider = ProviderFactory.SelectedProvider;
+				m_mapProvider = IProvider.ProviderFactory.SelectedProvider;
 				m_ctrlLocationList = new ctrlLocationList(m_mapProvider);
 				m_ctrlLocationList.Dock = DockStyle.Fill;
 				m_pnlAddress.Controls.Add(m_ctrlLocationList);

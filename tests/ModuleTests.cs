@@ -89,5 +89,17 @@ namespace PELDEBEX.Client.Map.Tests
             Assert.Equal(new[] { $"1. {Own} []" }, Markers(module));
             Close(module);
         });
+
+        [Fact]
+        public void Both_versions_hold_the_configured_provider() => Run(() =>
+        {
+            Config.Map.Provider = Config.Map.ProviderType.VirtualEarth;
+            foreach (string name in new[] { Current, Earlier })
+            {
+                Control module = Open(name);
+                Assert.Equal("Virtual Earth", Map(module)[0]);
+                Close(module);
+            }
+        });
     }
 }
