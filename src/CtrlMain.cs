@@ -331,11 +331,11 @@ namespace PELDEBEX.Client.Map.Main
         private void LoadAddresses(IEnumerable<PostAddress> addresses)
         {
             _ctrlLocationList.Clear();
-            // Locations is read after Clear, so this loop removes as many markers as the list
-            // holds after clearing.
+            // Clear only empties the address box, so Locations still holds the shown list; its
+            // markers are removed from the last index down, as each removal shifts the later ones.
             Location[] tmp = _ctrlLocationList.Locations;
 
-            for (int j = 0; j < tmp.Length; j++)
+            for (int j = tmp.Length - 1; j >= 0; j--)
                 _ctrlMapPanel.RemoveLocation(j);
             _ctrlMapPanel.ClearRoute();
 

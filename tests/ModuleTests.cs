@@ -38,7 +38,7 @@ namespace PELDEBEX.Client.Map.Tests
             Assert.Equal("shown", MapLine(module, "Traffic: "));
             Assert.Equal(Own, MapLine(module, "Centre: "));
             Assert.Equal(new[] { $"1. {Own} [Anna Berg]" }, Markers(module));
-            Assert.Equal(new[] { Own }, Find<CtrlLocationList>(module, "CtrlLocationList").Locations.Select(l => l.Address));
+            Assert.Equal(new[] { Own }, Rows(module).Select(l => l.Address));
             Close(module);
 
             ContactItem user = ServerProvider.Server.Contacts[0];
@@ -48,7 +48,7 @@ namespace PELDEBEX.Client.Map.Tests
             {
                 module = Open(Current);
                 Assert.Empty(Markers(module));
-                Assert.Empty(Find<CtrlLocationList>(module, "CtrlLocationList").Locations);
+                Assert.Empty(Rows(module));
                 Close(module);
             }
             finally
@@ -84,7 +84,7 @@ namespace PELDEBEX.Client.Map.Tests
 
             Assert.IsType<ctrlMain>(module);
             Assert.Equal("Map", module.Text);
-            Assert.Equal(new[] { Own }, Find<ctrlLocationList>(module, "ctrlLocationList").Locations.Select(l => l.Address));
+            Assert.Equal(new[] { Own }, Rows(module).Select(l => l.Address));
             Assert.Equal(Own, MapLine(module, "Centre: "));
             Assert.Equal(new[] { $"1. {Own} []" }, Markers(module));
             Close(module);

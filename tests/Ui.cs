@@ -87,6 +87,16 @@ namespace PELDEBEX.Client.Map.Tests
             return panel.Controls.Count == 0 ? new string[0] : panel.Controls[0].Text.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
         }
 
+        /// <summary>
+        /// The rows of the module's location list.
+        /// </summary>
+        protected static IProvider.Location[] Rows(Control module)
+        {
+            return module is Main.CtrlMain
+                ? Find<Main.CtrlLocationList>(module, "CtrlLocationList").Locations
+                : Find<Main.ctrlLocationList>(module, "ctrlLocationList").Locations;
+        }
+
         protected static string[] Markers(Control module)
         {
             return Map(module).SkipWhile(line => line != "Markers:").Skip(1).TakeWhile(line => !line.StartsWith("Route:")).ToArray();
