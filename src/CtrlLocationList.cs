@@ -236,8 +236,8 @@ namespace PELDEBEX.Client.Map.Main
                 fm.Address = loc;
                 if (fm.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
                 {
-                    m_cmbAddress.Tag = fm.Address;
                     m_cmbAddress.Text = fm.Address.Address;
+                    m_cmbAddress.Tag = fm.Address;
                 }
             }
         }

@@ -252,10 +252,8 @@ namespace PELDEBEX.Client.Map.Main
                 addDlg.Address = location;
                 if (addDlg.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
                 {
-                    // Tag is set before Text, so the EditValueChanged raised by the Text
-                    // assignment clears it again if the address text changes.
-                    this.m_txtLocation.Tag = addDlg.Address;
                     this.m_txtLocation.Text = addDlg.Address.Address;
+                    this.m_txtLocation.Tag = addDlg.Address;
                 }
             }
         }

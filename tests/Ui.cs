@@ -73,6 +73,22 @@ namespace PELDEBEX.Client.Map.Tests
             while (until != null && !until() && watch.ElapsedMilliseconds < 5000);
         }
 
+        /// <summary>
+        /// Does the work on the modal dialog once it is shown; the work must close it.
+        /// </summary>
+        protected static void OnDialog(Action<Form> work)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Modal && form.Visible);
+                if (dialog == null) return;
+                timer.Dispose();
+                work(dialog);
+            };
+            timer.Start();
+        }
+
         protected static T Find<T>(Control root, string name) where T : Control
         {
             return root.Controls.Find(name, true).OfType<T>().First();
