@@ -1,7 +1,6 @@
 // Stand-in for the DevExpress WinForms controls the module uses (not served by any registry here):
 // plain Windows Forms controls with the members the module calls.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
@@ -298,7 +297,7 @@ namespace DevExpress.XtraTreeList
         }
     }
 
-    public class TreeListMultiSelection : IEnumerable
+    public class TreeListMultiSelection
     {
         private readonly TreeList m_treeList;
         private readonly List<TreeListNode> m_nodes = new List<TreeListNode>();
@@ -335,8 +334,6 @@ namespace DevExpress.XtraTreeList
         {
             m_treeList.OnChanged(m_nodes.Remove(node));
         }
-
-        public IEnumerator GetEnumerator() { return m_nodes.GetEnumerator(); }
     }
 }
 
@@ -373,7 +370,7 @@ namespace DevExpress.XtraTreeList.Nodes
         public int SelectImageIndex { get; set; } = -1;
     }
 
-    public class TreeListNodes : IEnumerable
+    public class TreeListNodes
     {
         private readonly DevExpress.XtraTreeList.TreeList m_treeList;
         private readonly List<TreeListNode> m_nodes = new List<TreeListNode>();
@@ -411,7 +408,5 @@ namespace DevExpress.XtraTreeList.Nodes
             m_nodes.Insert(index, node);
             m_treeList.OnChanged(false);
         }
-
-        public IEnumerator GetEnumerator() { return m_nodes.GetEnumerator(); }
     }
 }
