@@ -11,7 +11,10 @@ namespace PELDEBEX.ServerCluster.Property
 {
     public class PostAddress
     {
-        public string Street { get; set; }
+        /// <summary>
+        /// The earlier name of Street1, the street line.
+        /// </summary>
+        public string Street { get { return Street1; } set { Street1 = value; } }
         public string Additional { get; set; }
         public string Street1 { get; set; }
         public string Street2 { get; set; }
@@ -31,7 +34,7 @@ namespace PELDEBEX.ServerCluster.Property
         public override string ToString()
         {
             string streetParts = string.Join(" ", new[] { Street1, Street2, Street3, Street4 }.Where(NotBlank));
-            return string.Join(", ", new[] { Street, streetParts, Additional, City, Province, PostalCode, Country }.Where(NotBlank));
+            return string.Join(", ", new[] { streetParts, Additional, City, Province, PostalCode, Country }.Where(NotBlank));
         }
 
         private static bool NotBlank(string part) { return !string.IsNullOrWhiteSpace(part); }

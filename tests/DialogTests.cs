@@ -46,9 +46,9 @@ namespace PELDEBEX.Client.Map.Tests
         });
 
         [Theory]
-        [InlineData(Current, "m_cmbAddress", "btnDetail", "btnClose", "txtStreet1")]
-        [InlineData(Earlier, "m_txtLocation", "m_cmdEdit", "m_cmdCancel", "m_txtStreetAddress")]
-        public void Close_and_Escape_change_nothing(string name, string box, string details, string close, string street) => Run(() =>
+        [InlineData(Current, "m_cmbAddress", "btnDetail", "btnClose", "btnOK", "txtStreet1")]
+        [InlineData(Earlier, "m_txtLocation", "m_cmdEdit", "m_cmdCancel", "m_cmdOK", "m_txtStreetAddress")]
+        public void Close_Escape_and_untouched_OK_keep_the_address(string name, string box, string details, string close, string ok, string street) => Run(() =>
         {
             Control module = Open(name);
             Find<ListBox>(module, "m_lstDrivings").SelectedIndex = 0;
@@ -66,6 +66,10 @@ namespace PELDEBEX.Client.Map.Tests
                 Assert.Equal("290 Bremner Boulevard, Toronto, ON, M5V 3L9, Canada", address.Text);
                 Assert.Same(tag, address.Tag);
             }
+            OnDialog(dialog => Press(dialog, ok));
+            Find<SimpleButton>(module, details).PerformClick();
+
+            Assert.Equal("290 Bremner Boulevard, Toronto, ON, M5V 3L9, Canada", address.Text);
             Close(module);
         });
 
