@@ -231,11 +231,11 @@ namespace PELDEBEX.Library.ClientLibrary
         public static ServerCluster.Property.PostAddress ParsePostAddress(string text)
         {
             string[] f = text.Split('|');
-            if (f.Length != 10) return null;
+            if (f.Length != 9) return null;
             return new ServerCluster.Property.PostAddress
             {
-                Street = f[0], Additional = f[1], Street1 = f[2], Street2 = f[3], Street3 = f[4], Street4 = f[5],
-                City = f[6], Province = f[7], PostalCode = f[8], Country = f[9]
+                Additional = f[0], Street1 = f[1], Street2 = f[2], Street3 = f[3], Street4 = f[4],
+                City = f[5], Province = f[6], PostalCode = f[7], Country = f[8]
             };
         }
     }

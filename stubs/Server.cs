@@ -146,7 +146,7 @@ namespace PELDEBEX.Client.Access.Cache.Shared
             PostAddress a = ContactDB.ContactFromContactId(Global.Global.LoginContactId).PostAddress;
             return new UserPublicInfo
             {
-                PostAddress = a == null ? null : string.Join("|", a.Street, a.Additional, a.Street1, a.Street2, a.Street3, a.Street4, a.City, a.Province, a.PostalCode, a.Country)
+                PostAddress = a == null ? null : string.Join("|", a.Additional, a.Street1, a.Street2, a.Street3, a.Street4, a.City, a.Province, a.PostalCode, a.Country)
             };
         }
     }
