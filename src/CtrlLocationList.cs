@@ -79,8 +79,12 @@ namespace PELDEBEX.Client.Map.Main
             // selectIndex 5, item 2 is shown.
             if (locations.Count <= selectIndex) selectIndex = locations.Count - 1;
 
-            m_cmbAddress.Text = locations[selectIndex].Address;
-            m_cmbAddress.Tag = locations[selectIndex];
+            // An empty list leaves the box as it is.
+            if (locations.Count > 0)
+            {
+                m_cmbAddress.Text = locations[selectIndex].Address;
+                m_cmbAddress.Tag = locations[selectIndex];
+            }
             if (ifAddLocation)
             {
                 // The old list is cleared only when the new locations are also put on the map.

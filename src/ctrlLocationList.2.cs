@@ -86,13 +86,16 @@ namespace PELDEBEX.Client.Map.Main
         public void LoadLocations(Location[] locations, int selectIndex, bool ifAddLocation, bool ifShowRoute)
         {
             // Clamps an index past the end to the last entry, so 3 locations with selectIndex 7
-            // selects index 2. An empty array still fails on the indexing below.
+            // selects index 2. An empty array leaves the box as it is.
             if (locations.Length <= selectIndex) selectIndex = locations.Length - 1;
             // The Tag is set before Text and again after it, because setting Text raises
             // EditValueChanged, whose handler clears the Tag.
-            this.m_txtLocation.Tag = locations[selectIndex];
-            m_txtLocation.Text = locations[selectIndex].Address;
-            this.m_txtLocation.Tag = locations[selectIndex];
+            if (locations.Length > 0)
+            {
+                this.m_txtLocation.Tag = locations[selectIndex];
+                m_txtLocation.Text = locations[selectIndex].Address;
+                this.m_txtLocation.Tag = locations[selectIndex];
+            }
 
             if (ifAddLocation)
             {

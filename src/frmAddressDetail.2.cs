@@ -348,7 +348,6 @@ namespace PELDEBEX.Client.Map.Main
 				                                                 };
 				return new Location(address);
 			}
-			// The suite field is not set from the value, so it keeps whatever it held before.
 			set
 			{
 				m_txtCity.Text = value.City;
@@ -357,6 +356,7 @@ namespace PELDEBEX.Client.Map.Main
 				m_cboProvince.Text = value.Province;
 				m_txtStreetAddress.Text = value.Street;
 				m_txtLabel.Text = value.Label;
+				m_txtAdditional.Text = value.Additional;
 			}
 		}
 

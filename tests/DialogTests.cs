@@ -45,6 +45,24 @@ namespace PELDEBEX.Client.Map.Tests
             Close(module);
         });
 
+        [Fact]
+        public void The_earlier_dialog_keeps_the_suite_when_opened_again() => Run(() =>
+        {
+            Control module = Open(Earlier);
+            OnDialog(dialog =>
+            {
+                Find<TextEdit>(dialog, "m_txtStreetAddress").Text = "12 Front Street";
+                Find<TextEdit>(dialog, "m_txtAdditional").Text = "Suite 5";
+                Press(dialog, "m_cmdOK");
+            });
+            Find<SimpleButton>(module, "m_cmdEdit").PerformClick();
+            OnDialog(dialog => Press(dialog, "m_cmdOK"));
+            Find<SimpleButton>(module, "m_cmdEdit").PerformClick();
+
+            Assert.Equal("12 Front Street, Suite 5", Find<TextEdit>(module, "m_txtLocation").Text);
+            Close(module);
+        });
+
         [Theory]
         [InlineData(Current, "m_cmbAddress", "btnDetail", "btnClose", "btnOK", "txtStreet1")]
         [InlineData(Earlier, "m_txtLocation", "m_cmdEdit", "m_cmdCancel", "m_cmdOK", "m_txtStreetAddress")]

@@ -57,6 +57,10 @@ namespace PELDEBEX.Client.Map.Tests
             ((IModule)module).PerformAction(action, this, FindArgs(false, "5 Queen Street"));
             Assert.Equal(new[] { "1. 5 Queen Street, Toronto [Morning delivery]" }, Markers(module));
             Assert.Equal("", MapLine(module, "Route: "));
+
+            ((IModule)module).PerformAction(action, this, FindArgs(false));
+            Assert.Empty(Markers(module));
+            Assert.Empty(rows());
             Close(module);
         });
 

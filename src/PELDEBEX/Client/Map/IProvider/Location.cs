@@ -41,6 +41,7 @@ namespace PELDEBEX.Client.Map.IProvider
 		public string Street2 { get { return m_postAddress.Street2; } }
 		public string Street3 { get { return m_postAddress.Street3; } }
 		public string Street4 { get { return m_postAddress.Street4; } }
+		public string Additional { get { return m_postAddress.Additional; } }
 		public string City { get { return m_postAddress.City; } }
 		public string Province { get { return m_postAddress.Province; } }
 		public string PostalCode { get { return m_postAddress.PostalCode; } }
