@@ -134,7 +134,7 @@ namespace PELDEBEX.Client.Access.Cache.Shared
     public class UserPublicInfo
     {
         /// <summary>
-        /// The user's address as text: street|additional|street1|street2|street3|street4|city|province|postal code|country.
+        /// The user's address as text: additional|street1|street2|street3|street4|city|province|postal code|country.
         /// </summary>
         public string PostAddress { get; set; }
     }
