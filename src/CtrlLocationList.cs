@@ -29,10 +29,10 @@ namespace PELDEBEX.Client.Map.Main
 			InitEvents();
 		}
 
-		void GenerateControls(IMapProvider o)
+		void GenerateControls(IMapProvider mapProvider)
 		{
             this.SuspendLayout();
-			m_Locations = new CtrlLocationShown(o);
+			m_Locations = new CtrlLocationShown(mapProvider);
 			m_Locations.Dock = DockStyle.Fill;
 			m_pnlLocationShown.Controls.Add(m_Locations);
 			// The Add button state and the captions are set once here, before any event handler is
@@ -94,8 +94,7 @@ namespace PELDEBEX.Client.Map.Main
                 {
                     // Locations the provider rejects are skipped, so the list can end up shorter
                     // than the input.
-                    bool success = m_mapProvider.AddLocation(location);
-                    if (success)
+                    if (m_mapProvider.AddLocation(location))
                     {
                         m_Locations.AddLocation(location);
                     }
@@ -224,8 +223,7 @@ namespace PELDEBEX.Client.Map.Main
         {
             // The list only takes locations the map provider accepted, so the list and the map
             // hold the same places.
-            bool add = m_mapProvider.AddLocation(location);
-            if (add)
+            if (m_mapProvider.AddLocation(location))
             {
                 m_Locations.AddLocation(location);
                 if (Config.Map.ShowRoute) m_Locations.ShowRoute();

@@ -160,7 +160,7 @@ namespace PELDEBEX.Client.Map.Main
         }
 
         // Waits until the map is loaded, then shows traffic and own address.
-        private async void OnLoad(object o, System.EventArgs y)
+        private async void OnLoad(object sender, System.EventArgs e)
         {
             // async void cannot report errors to the caller, so every exception is caught and
             // logged here instead.
@@ -268,7 +268,7 @@ namespace PELDEBEX.Client.Map.Main
         /// <summary>
         /// Answers the "IsMapLoaded" action from other modules with the provider's current state.
         /// </summary>
-        private EventArgs OnIsMapLoaded(string a, object o, EventArgs o1)
+        private EventArgs OnIsMapLoaded(string action, object sender, EventArgs e)
         {
             return new IsMapLoadedEventArgs(_mapProvider.IsMapLoaded);
         }
@@ -333,9 +333,7 @@ namespace PELDEBEX.Client.Map.Main
             _ctrlLocationList.Clear();
             // Clear only empties the address box, so Locations still holds the shown list; its
             // markers are removed from the last index down, as each removal shifts the later ones.
-            Location[] tmp = _ctrlLocationList.Locations;
-
-            for (int j = tmp.Length - 1; j >= 0; j--)
+            for (int j = _ctrlLocationList.Locations.Length - 1; j >= 0; j--)
                 _ctrlMapPanel.RemoveLocation(j);
             _ctrlMapPanel.ClearRoute();
 
@@ -363,7 +361,7 @@ namespace PELDEBEX.Client.Map.Main
         /// <summary>
         /// Called by LanguageService on language changed event
         /// </summary>
-        private void OnLanguageChanged(object o, string y)
+        private void OnLanguageChanged(object sender, string language)
         {
             // The language event may come from another thread; the title is set on the UI thread,
             // and BeginInvoke does not block the sender.

@@ -139,7 +139,7 @@ namespace PELDEBEX.Client.Map.Main
             }
         }
 
-        private void this_Load(object o, System.EventArgs y)
+        private void this_Load(object sender, System.EventArgs e)
         {
             // Redraws the provider control once this panel is shown.
             _ctrlMap.Refresh();

@@ -483,7 +483,7 @@ namespace PELDEBEX.Client.Map.Main
 			}
 		}
 
-        private void LanguageService_LanguageChanged(object sender, string e)
+        private void LanguageService_LanguageChanged(object sender, string language)
         {
             // LanguageChanged may be raised on a non-UI thread. BeginInvoke queues the caption
             // update on the form's thread without blocking the thread that raised it.
