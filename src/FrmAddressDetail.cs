@@ -19,11 +19,11 @@ namespace PELDEBEX.Client.Map.Main
 		#region Field
 
 		private IContainer components;
-        private Label lblStreet1;
+        private Label lblCity;
         private Label lblLocationLabel;
         private Label lblCountry;
-        private Label lblCity;
-        private Label lblStreet2;
+        private Label lblStreetNumber;
+        private Label lblProvince;
         private Label lblZip;
         private GroupBox groupBox1;
         private TextEdit txtStreet1;
@@ -84,7 +84,7 @@ namespace PELDEBEX.Client.Map.Main
             // Cancel is the default, so closing through Escape, the Close button or the window
             // frame reports Cancel. Only btnOK_Click reports OK.
             DialogResult = DialogResult.Cancel;
-            LanguageService_LanguageChanged();
+            RefreshLanguage();
             
             ResumeLayout(false);
 		}
@@ -150,10 +150,10 @@ namespace PELDEBEX.Client.Map.Main
 
         private void InitializeComponent()
         {
-            lblStreet1 = new Label();
-            lblZip = new Label();
-            lblStreet2 = new Label();
             lblCity = new Label();
+            lblZip = new Label();
+            lblProvince = new Label();
+            lblStreetNumber = new Label();
             lblCountry = new Label();
             lblLocationLabel = new Label();
             groupBox1 = new GroupBox();
@@ -183,13 +183,13 @@ namespace PELDEBEX.Client.Map.Main
             ((System.ComponentModel.ISupportInitialize)(txtStreet1.Properties)).BeginInit();
             SuspendLayout();
             // 
-            // lblStreet1
+            // lblCity
             // 
-            lblStreet1.Location = new Point(181, 158);
-            lblStreet1.Name = "lblStreet1";
-            lblStreet1.Size = new Size(36, 17);
-            lblStreet1.TabIndex = 11;
-            lblStreet1.Text = "Street2";
+            lblCity.Location = new Point(181, 158);
+            lblCity.Name = "lblCity";
+            lblCity.Size = new Size(36, 17);
+            lblCity.TabIndex = 11;
+            lblCity.Text = "Street2";
             // 
             // lblZip
             // 
@@ -199,21 +199,21 @@ namespace PELDEBEX.Client.Map.Main
             lblZip.TabIndex = 15;
             lblZip.Text = "Zip";
             // 
-            // lblStreet2
+            // lblProvince
             // 
-            lblStreet2.Location = new Point(12, 158);
-            lblStreet2.Name = "lblStreet2";
-            lblStreet2.Size = new Size(64, 17);
-            lblStreet2.TabIndex = 9;
-            lblStreet2.Text = "Province";
+            lblProvince.Location = new Point(12, 158);
+            lblProvince.Name = "lblProvince";
+            lblProvince.Size = new Size(64, 17);
+            lblProvince.TabIndex = 9;
+            lblProvince.Text = "Province";
             // 
-            // lblCity
+            // lblStreetNumber
             // 
-            lblCity.Location = new Point(12, 26);
-            lblCity.Name = "lblCity";
-            lblCity.Size = new Size(88, 17);
-            lblCity.TabIndex = 1;
-            lblCity.Text = "Street Number";
+            lblStreetNumber.Location = new Point(12, 26);
+            lblStreetNumber.Name = "lblStreetNumber";
+            lblStreetNumber.Size = new Size(88, 17);
+            lblStreetNumber.TabIndex = 1;
+            lblStreetNumber.Text = "Street Number";
             // 
             // lblCountry
             // 
@@ -244,12 +244,12 @@ namespace PELDEBEX.Client.Map.Main
             groupBox1.Controls.Add(txtCity);
             groupBox1.Controls.Add(cboProvince);
             groupBox1.Controls.Add(lblZip);
-            groupBox1.Controls.Add(lblStreet2);
+            groupBox1.Controls.Add(lblProvince);
             groupBox1.Controls.Add(lblStreetType);
-            groupBox1.Controls.Add(lblCity);
+            groupBox1.Controls.Add(lblStreetNumber);
             groupBox1.Controls.Add(lblCountry);
             groupBox1.Controls.Add(lblLocationLabel);
-            groupBox1.Controls.Add(lblStreet1);
+            groupBox1.Controls.Add(lblCity);
             groupBox1.Controls.Add(txtStreet1);
             groupBox1.Font = new Font("Tahoma", 8F, FontStyle.Regular, GraphicsUnit.Point, 134);
             groupBox1.Location = new Point(10, 9);
@@ -489,24 +489,24 @@ namespace PELDEBEX.Client.Map.Main
             // update on the form's thread without blocking the thread that raised it.
             if (InvokeRequired)
             {
-                BeginInvoke(new Action(LanguageService_LanguageChanged));
+                BeginInvoke(new Action(RefreshLanguage));
                 return;
             }
-            LanguageService_LanguageChanged();
+            RefreshLanguage();
         }
         /// <summary>
         /// Every caption is set from a language key. This method runs once at construction and
         /// again on each language change.
         /// </summary>
-        private void LanguageService_LanguageChanged()
+        private void RefreshLanguage()
         {
-            lblCity.Text = LanguageService.GetString("LblStreetNumber");
+            lblStreetNumber.Text = LanguageService.GetString("LblStreetNumber");
             lblStreetType.Text = LanguageService.GetString("LblStreetType");
             lblStreetNumberOrName.Text = LanguageService.GetString("LblNameOrNumber");
             lblStreetDirection.Text = LanguageService.GetString("LblStreetDirection");
-            lblStreet1.Text = LanguageService.GetString("LblStreet2");
+            lblCity.Text = LanguageService.GetString("LblStreet2");
             lblZip.Text = LanguageService.GetString("LblPostalcode");
-            lblStreet2.Text = LanguageService.GetString("LblProvince");
+            lblProvince.Text = LanguageService.GetString("LblProvince");
             lblCountry.Text = LanguageService.GetString("LblCountry");
             lblLocationLabel.Text = LanguageService.GetString("LblLocationLabel");
             groupBox1.Text = LanguageService.GetString("LblGroupAddressDetail");
