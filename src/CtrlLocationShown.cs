@@ -111,22 +111,22 @@ public class CtrlLocationShown : XtraUserControl
             Location[] locations = new Location[this.m_lvwLocationShown.Nodes.Count];
             for (int i = 0; i < locations.Length; i++)
             {
-            // Builds new Location objects from the displayed address text, not from the stored Tag
-            // objects.
-            locations[i] = new Location((string)this.m_lvwLocationShown.Nodes[i][0]);
+                // Builds new Location objects from the displayed address text, not from the stored
+                // Tag objects.
+                locations[i] = new Location((string)this.m_lvwLocationShown.Nodes[i][0]);
+            }
+            return locations;
         }
-        return locations;
-    }
     }
 
-        #endregion Properties
+    #endregion Properties
 
-        #region EventHandlers
+    #region EventHandlers
 
-        private void MoveUp_Click(object sender, EventArgs e)
+    private void MoveUp_Click(object sender, EventArgs e)
     {
         // MultiSelect is on, but only the first selected node is moved.
-        int index = this.m_lvwLocationShown.Nodes.IndexOf((this.m_lvwLocationShown.Selection)[0]);
+        int index = this.m_lvwLocationShown.Nodes.IndexOf(this.m_lvwLocationShown.Selection[0]);
 
         // Row 0 has nothing above it. If the provider refuses the move, the tree is left alone so
         // both keep the same order.
@@ -142,7 +142,7 @@ public class CtrlLocationShown : XtraUserControl
 
     private void MoveDown_Click(object sender, EventArgs e)
     {
-        int index = this.m_lvwLocationShown.Nodes.IndexOf((this.m_lvwLocationShown.Selection)[0]);
+        int index = this.m_lvwLocationShown.Nodes.IndexOf(this.m_lvwLocationShown.Selection[0]);
 
         if (index >= this.m_lvwLocationShown.Nodes.Count) return;
         if (!this.m_mapProvider.MoveDown(index)) return;
@@ -159,7 +159,7 @@ public class CtrlLocationShown : XtraUserControl
         m_isUpdating = true;
         try
         {
-            int index = this.m_lvwLocationShown.Nodes.IndexOf((this.m_lvwLocationShown.Selection)[0]);
+            int index = this.m_lvwLocationShown.Nodes.IndexOf(this.m_lvwLocationShown.Selection[0]);
             // The provider and the tree are both changed at the same index, which keeps their
             // orders matched.
             this.m_mapProvider.RemoveLocation(index);
@@ -204,17 +204,17 @@ public class CtrlLocationShown : XtraUserControl
 
     private void LocationShown_SelectionChanged(object sender, EventArgs e)
     {
-        if (m_isUpdating == true)
+        if (m_isUpdating)
         {
             return;
         }
 
         this.EnableButtons();
 
-        if ((this.m_lvwLocationShown.Selection).Count != 0)
+        if (this.m_lvwLocationShown.Selection.Count != 0)
         {
             // Tag holds the Location set in AddLocation.
-            Location location = (Location)(this.m_lvwLocationShown.Selection)[0].Tag;
+            Location location = (Location)this.m_lvwLocationShown.Selection[0].Tag;
 
             this.m_mapProvider.CenterLocation(location);
         }
@@ -249,8 +249,8 @@ public class CtrlLocationShown : XtraUserControl
             TreeListNode node = this.m_lvwLocationShown.AppendNode(new object[] { location.Address }, null);
             node.Tag = location;
             node.ImageIndex = node.SelectImageIndex = ControlIconList.Address;
-            (m_lvwLocationShown).Selection.Clear();
-            (m_lvwLocationShown).Selection.Add(node);
+            m_lvwLocationShown.Selection.Clear();
+            m_lvwLocationShown.Selection.Add(node);
         }
         finally
         {
@@ -273,11 +273,11 @@ public class CtrlLocationShown : XtraUserControl
     /// </summary>
     private void EnableButtons()
     {
-        m_btnRemove.Enabled = ((m_lvwLocationShown.Selection).Count != 0);
+        m_btnRemove.Enabled = (m_lvwLocationShown.Selection.Count != 0);
         // When the selection is empty, the Count check short-circuits, so Nodes[0] is never read
         // on an empty list.
-        this.m_btnMoveUp.Enabled = ((this.m_lvwLocationShown.Selection).Count != 0 && (this.m_lvwLocationShown.Selection)[0] != this.m_lvwLocationShown.Nodes[0]);
-        this.m_btnMoveDown.Enabled = ((this.m_lvwLocationShown.Selection).Count != 0 && (this.m_lvwLocationShown.Selection)[0] != this.m_lvwLocationShown.Nodes[this.m_lvwLocationShown.Nodes.Count - 1]);
+        this.m_btnMoveUp.Enabled = (this.m_lvwLocationShown.Selection.Count != 0 && this.m_lvwLocationShown.Selection[0] != this.m_lvwLocationShown.Nodes[0]);
+        this.m_btnMoveDown.Enabled = (this.m_lvwLocationShown.Selection.Count != 0 && this.m_lvwLocationShown.Selection[0] != this.m_lvwLocationShown.Nodes[this.m_lvwLocationShown.Nodes.Count - 1]);
         this.m_btnClearRoute.Enabled = m_isRouteShown;
         this.m_btnShowRoute.Enabled = (this.m_lvwLocationShown.Nodes.Count > 1);
     }
