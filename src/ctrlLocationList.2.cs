@@ -34,7 +34,7 @@ namespace PELDEBEX.Client.Map.Main
             this.InitEvents();
 		}
 
-		#region Utility Funcitons [ InitControls ]
+		#region Utility Functions [ InitControls ]
         private void InitControls(IMapProvider mapProvider)
         {
             this.SuspendLayout();

@@ -66,12 +66,12 @@ namespace PELDEBEX.Client.Map.Main
 		{
 			this.SuspendLayout();
 
-			m_cmdMoveUp.Image = (Image)ControlIconList.ImageList.Images[ControlIconList.MoveUp];
-			m_cmdMoveDown.Image = (Image)ControlIconList.ImageList.Images[ControlIconList.MoveDown];
-			m_cmdDelete.Image = (Image)ControlIconList.ImageList.Images[ControlIconList.RemoveBlack];
+			m_cmdMoveUp.Image = ControlIconList.ImageList.Images[ControlIconList.MoveUp];
+			m_cmdMoveDown.Image = ControlIconList.ImageList.Images[ControlIconList.MoveDown];
+			m_cmdDelete.Image = ControlIconList.ImageList.Images[ControlIconList.RemoveBlack];
 			
             //init icons
-            m_lvwLocationShown.StateImageList = m_lvwLocationShown.SelectImageList = (object)ControlIconList.ImageList;
+            m_lvwLocationShown.StateImageList = m_lvwLocationShown.SelectImageList = ControlIconList.ImageList;
 		
 			// Runs before any rows exist, so every button except Print starts disabled.
 			setButtons();

@@ -90,8 +90,7 @@ namespace PELDEBEX.Client.Map.Main
 		private void InitControls()
 		{
 			this.SuspendLayout();
-			AsyncProgress progress = new AsyncProgress(false, false);
-			frmProgress frm = progress.Frm;
+			frmProgress frm = new AsyncProgress(false, false).Frm;
 			frm.Maximum = 5;
 			// The finally block closes the progress form even when module creation or provider
 			// selection throws. The exception still reaches the caller.
@@ -159,10 +158,10 @@ namespace PELDEBEX.Client.Map.Main
 
 		private void ShowUserAddressMapLocation()
 		{
-			string str = UserDB.CurrentUserPublicInfo().PostAddress;
+			string addressText = UserDB.CurrentUserPublicInfo().PostAddress;
             // A null or empty stored address skips parsing. If parsing gives null, nothing is
             // added and the map is not re-centred.
-            var postAddress = string.IsNullOrEmpty(str) ? null : PELDEBEX.Library.ClientLibrary.PostAddress.ParsePostAddress(str);
+            var postAddress = string.IsNullOrEmpty(addressText) ? null : PELDEBEX.Library.ClientLibrary.PostAddress.ParsePostAddress(addressText);
             if (postAddress != null)
 			{
 				var currentUserAddressLocation = new Location(postAddress);
@@ -242,8 +241,7 @@ namespace PELDEBEX.Client.Map.Main
             var locations = new Location[addressList.Count] ;
 			for(int i=0; i<locations.Length; i++)
 				locations[i] = new Location(addressList[i]);
-			AsyncProgress progress = new AsyncProgress(false, false);
-			frmProgress frm = progress.Frm;
+			frmProgress frm = new AsyncProgress(false, false).Frm;
 			try
 			{
 				frm.step(LanguageService.GetString("Progress.Map.4"));
