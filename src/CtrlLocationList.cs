@@ -16,7 +16,7 @@ namespace PELDEBEX.Client.Map.Main
         private DevExpress.XtraEditors.TextEdit m_cmbAddress;
         private readonly IMapProvider m_mapProvider;
         private readonly System.ComponentModel.IContainer components;
-        private CtrlLocationShown m_Locations;
+        private CtrlLocationShown m_ctrlLocationShown;
 
 		public CtrlLocationList(IMapProvider mapProvider)
 		{
@@ -32,9 +32,9 @@ namespace PELDEBEX.Client.Map.Main
 		void GenerateControls(IMapProvider mapProvider)
 		{
             this.SuspendLayout();
-			m_Locations = new CtrlLocationShown(mapProvider);
-			m_Locations.Dock = DockStyle.Fill;
-			m_pnlLocationShown.Controls.Add(m_Locations);
+			m_ctrlLocationShown = new CtrlLocationShown(mapProvider);
+			m_ctrlLocationShown.Dock = DockStyle.Fill;
+			m_pnlLocationShown.Controls.Add(m_ctrlLocationShown);
 			// The Add button state and the captions are set once here, before any event handler is
 			// attached.
 			RefreshControls();
@@ -89,19 +89,19 @@ namespace PELDEBEX.Client.Map.Main
             {
                 // The old list is cleared only when the new locations are also put on the map.
                 // Otherwise the existing list stays as it is.
-                m_Locations.Clear();
+                m_ctrlLocationShown.Clear();
                 foreach (Location location in locations)
                 {
                     // Locations the provider rejects are skipped, so the list can end up shorter
                     // than the input.
                     if (m_mapProvider.AddLocation(location))
                     {
-                        m_Locations.AddLocation(location);
+                        m_ctrlLocationShown.AddLocation(location);
                     }
 
                 }
             }
-            if (ifShowRoute) m_Locations.ShowRoute();
+            if (ifShowRoute) m_ctrlLocationShown.ShowRoute();
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace PELDEBEX.Client.Map.Main
         {
             get
             {
-                return m_Locations.Locations;
+                return m_ctrlLocationShown.Locations;
             }
         }
 
@@ -225,8 +225,8 @@ namespace PELDEBEX.Client.Map.Main
             // hold the same places.
             if (m_mapProvider.AddLocation(location))
             {
-                m_Locations.AddLocation(location);
-                if (Config.Map.ShowRoute) m_Locations.ShowRoute();
+                m_ctrlLocationShown.AddLocation(location);
+                if (Config.Map.ShowRoute) m_ctrlLocationShown.ShowRoute();
             }
         }
 
